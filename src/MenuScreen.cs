@@ -37,7 +37,7 @@ namespace MyGame
         /// </summary>
         protected int selectedEntry = 0;
         /// <summary>
-        /// Countdown in frames after a Normal entry is chosen; while above zero input is ignored
+        /// Countdown in frames after an Animate entry is chosen; while above zero input is ignored
         /// and the entry blinks.
         /// </summary>
         int selecting = 0;
@@ -127,7 +127,7 @@ namespace MyGame
             } // Accept or cancel the menu?
             if (input.MenuSelect)
             {
-                if (menuEntries[selectedEntry].SelectType == MenuSelectType.Normal)
+                if (menuEntries[selectedEntry].SelectType == MenuSelectType.Animate)
                 {
                     ScreenManager.SoundBank.PlayCue("pop");
                     // Starting the countdown delays OnSelectEntry so the pop cue and blink show

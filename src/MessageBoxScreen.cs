@@ -109,7 +109,7 @@ namespace MyGame
             usagePosition.Y = textPosition.Y + (textSize.Y * 1.1f);
 
             // Both text lines fade in with the screen through the alpha channel.
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
             // The background includes a border somewhat larger than the text itself.
             Rectangle backgroundRectangle = new Rectangle((int)Math.Min(usagePosition.X,textPosition.X), 
@@ -127,7 +127,7 @@ namespace MyGame
             // Frame opacity scales with the fade: at full alpha 255 the border alpha is 192 and
             // the fill alpha 232.
             ScreenManager.DrawFrameRectangle(spriteBatch, backgroundRectangle, 
-                new Color(128, 128, 128, (byte)(192.0f * TransitionAlpha / 255.0f)), new Color(0, 0, 0, (byte)(232.0f * TransitionAlpha / 255.0f)));
+                new Color(128, 128, 128, (int)(192.0f * TransitionAlpha / 255.0f)), new Color(0, 0, 0, (int)(232.0f * TransitionAlpha / 255.0f)));
 
             // Draw the messageBoxScreen.
             spriteBatch.DrawString(ScreenManager.menuFont, message, textPosition, color);

@@ -7,10 +7,21 @@ namespace MyGame
         /// </summary>
         static void Main(string[] args)
         {
-            // The using block disposes the game and its graphics resources when Run returns.
-            using (Game1 game = new Game1())
+            try
             {
-                game.Run();
+                // The using block disposes the game and its graphics resources when Run returns.
+                using (Game1 game = new Game1())
+                {
+                    game.Run();
+                }
+            }
+            catch (System.Exception e)
+            {
+                // The failed game is disposed by now; the crash screen shows what went wrong.
+                using (CrashScreen crash = new CrashScreen(e))
+                {
+                    crash.Run();
+                }
             }
         }
     }

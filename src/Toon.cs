@@ -57,7 +57,7 @@ namespace MyGame
         public Boolean OnGround
         {
             // Grounded is inferred from the animation state alone.
-            get { return animationState == Animation.Standing || animationState == Animation.Walking; }
+            get { return animationState == Animation.Idle || animationState == Animation.Walking; }
         }
 
         public float VelX;
