@@ -7,20 +7,21 @@ namespace MyGame
         /// </summary>
         static void Main(string[] args)
         {
-            try
+            // The using block disposes the game and its graphics resources when Run returns.
+            using (Game1 game = new Game1())
             {
-                // The using block disposes the game and its graphics resources when Run returns.
-                using (Game1 game = new Game1())
+                try
                 {
                     game.Run();
                 }
-            }
-            catch (System.Exception e)
-            {
-                // The failed game is disposed by now; the crash screen shows what went wrong.
-                using (CrashScreen crash = new CrashScreen(e))
+                catch (System.Exception e)
                 {
-                    crash.Run();
+                    // The crash screen runs before the failed game is disposed: MonoGame cannot
+                    // start a second game once the first one has shut its window system down.
+                    using (CrashScreen crash = new CrashScreen(e))
+                    {
+                        crash.Run();
+                    }
                 }
             }
         }
