@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Xunit;
 
 namespace MyGame.Tests
 {
@@ -68,6 +70,46 @@ namespace MyGame.Tests
         {
             Frame(key);
             Frames(1 + wait);
+        }
+
+        /// <summary>
+        /// Waits out the intro text until the title runs.
+        /// </summary>
+        protected void ToTitle()
+        {
+            Until(() => Main.Sequence == SequenceState.GameOver, 400);
+        }
+
+        /// <summary>
+        /// Presses A on each page of a level's start, the chapter page and the lives page, until
+        /// play begins.
+        /// </summary>
+        protected void ToPlay()
+        {
+            for (int i = 0; Main.Sequence != SequenceState.Playing; i++)
+            {
+                Assert.True(i < 1000, "play did not begin");
+                Frame(i % 2 == 0 ? Keys.Space : Keys.None);
+            }
+        }
+
+        /// <summary>
+        /// Puts a map of the test's own in place of one of the game's while the action runs.
+        /// </summary>
+        protected static void WithMap(string name, int width, Func<int, int, byte> tile, Action action)
+        {
+            string path = Path.Combine("Content", "Maps", name);
+            byte[] original = File.ReadAllBytes(path);
+            byte[] map = new byte[4 + width * 15];
+            map[0] = (byte)width;
+            map[1] = (byte)(width >> 8);
+            map[2] = 15;
+            for (int y = 0; y < 15; y++)
+                for (int x = 0; x < width; x++)
+                    map[4 + y * width + x] = tile(x, y);
+            File.WriteAllBytes(path, map);
+            try { action(); }
+            finally { File.WriteAllBytes(path, original); }
         }
 
         protected void Draw()
