@@ -81,6 +81,28 @@ namespace MyGame.Tests
         }
 
         /// <summary>
+        /// Starts a level the way the menu's entries do, then plays through its start pages.
+        /// </summary>
+        protected void StartLevel(int world, int subworld)
+        {
+            Main.NewGame(world, subworld, false);
+            Main.GameMenu = false;
+            ToPlay();
+        }
+
+        protected int Lives { get { return Member<int>(Main, "Lives"); } }
+
+        /// <summary>
+        /// Puts the clown and the princess past the goal line on the ground.
+        /// </summary>
+        protected void ToGoal()
+        {
+            Main.player.X = 11800;
+            Main.balloon[0].X = 11800;
+            Main.balloon[0].Y = 599;
+        }
+
+        /// <summary>
         /// Presses A on each page of a level's start, the chapter page and the lives page, until
         /// play begins.
         /// </summary>
