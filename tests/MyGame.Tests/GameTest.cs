@@ -64,7 +64,13 @@ namespace MyGame.Tests
         }
 
         /// <summary>
-        /// Presses and releases a key, then waits out the 30-frame blink of an Animate entry.
+        /// Frames an Animate menu entry blinks before it acts.
+        /// </summary>
+        protected const int Blink = 30;
+
+        /// <summary>
+        /// Presses and releases a key, then waits the given frames more (Blink for an Animate
+        /// entry).
         /// </summary>
         protected void Press(Keys key, int wait = 0)
         {

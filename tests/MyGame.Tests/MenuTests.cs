@@ -8,8 +8,6 @@ namespace MyGame.Tests
 {
     public class MenuTests : GameTest
     {
-        const int Blink = 30;
-
         [Fact]
         public void StartOnTheTitleOpensTheMainMenu()
         {

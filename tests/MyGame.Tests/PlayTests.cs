@@ -16,7 +16,7 @@ namespace MyGame.Tests
                 Press(Keys.Enter);
                 Press(Keys.Enter);
                 Press(Keys.Enter);
-                Press(Keys.Enter, 30);
+                Press(Keys.Enter, Blink);
                 Assert.Equal(SequenceState.ChapterIntro, Main.Sequence);
                 Assert.True(Main.GameStarted);
                 Assert.Equal("bigtop", MediaPlayer.Queue.ActiveSong.Name);
@@ -109,7 +109,7 @@ namespace MyGame.Tests
 
                 Guide.IsTrialMode = false;
                 Press(Keys.Enter);
-                Press(Keys.Enter, 30);
+                Press(Keys.Enter, Blink);
                 Frame();
                 Assert.Equal(SequenceState.Playing, Main.Sequence);
                 Assert.Equal(ScreenState.Disabled, game.messageBoxScreen.ScreenState);
