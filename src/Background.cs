@@ -183,10 +183,10 @@ public class BackgroundScreen : GameScreen
             fileStream.Close();
 
             // This is the largest view offset that keeps the screen inside the map. For example,
-            // 80 tiles of 32 px on a 1280-wide viewport gives 2560 - 1280 = 1280. It goes negative
-            // when the map is smaller than the screen.
-            ViewMaxX[idx] = MapW[idx] * TileW - ScreenManager.GraphicsDevice.Viewport.Width;
-            ViewMaxY[idx] = MapH[idx] * TileH - ScreenManager.GraphicsDevice.Viewport.Height;
+            // 80 tiles of 32 px on a 1280-wide viewport gives 2560 - 1280 = 1280. A map smaller
+            // than the screen gets 0, so its view stays at its top-left corner.
+            ViewMaxX[idx] = Math.Max(MapW[idx] * TileW - ScreenManager.GraphicsDevice.Viewport.Width, 0);
+            ViewMaxY[idx] = Math.Max(MapH[idx] * TileH - ScreenManager.GraphicsDevice.Viewport.Height, 0);
 
             // The extra column covers the partly visible tile when the view is not tile-aligned.
             Cols = ScreenManager.GraphicsDevice.Viewport.Width / TileW + 1;

@@ -239,7 +239,7 @@ namespace MyGame
             else
             {
                 if (other.X - X > 8 && VelX > -3)
-                    VelX -= 3;
+                    VelX = -3;
             }
             // Always sent upward at 1.15 times the player's vertical speed, clamped to between -12
             // and -4. For example, a player speed of 6 gives -6.9, and a speed of 2 gives -2.3,

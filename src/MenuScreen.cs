@@ -269,8 +269,9 @@ namespace MyGame
                 if(i != selectedEntry || (selecting & 4) == 0)
                 {
                 Vector2 size = ScreenManager.menuFont.MeasureString(menuEntries[i].Name);
-                size = size * scale;
+                // The origin is in unscaled text pixels, since DrawString scales it too.
                 Vector2 textOrigin = new Vector2(0,size.Y/2);
+                size = size * scale;
                 // With sliders, names are left aligned 20 in from the frame and values are drawn
                 // 60 from its right edge.
                 if (hasSlider == true) { position.X = backgroundRectangle.X + 20; }

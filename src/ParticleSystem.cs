@@ -147,7 +147,7 @@ namespace MyGame
                     fadeAlpha = 4 * normalizedLifetime *
                                 (1 - normalizedLifetime);
                     alpha = 1f * fadeAlpha;
-                    Vector4 v4 = new Vector4(1f, 1f, 1f, alpha);
+                    Vector4 v4 = new Vector4(particle.color.ToVector3(), alpha);
                     color = new Color(v4);
                     // Particle positions are in map pixels and are moved into screen space here.
                     drawPos.X = particle.position.X - game.tileScreen.ViewX;

@@ -170,6 +170,13 @@ namespace MyGame
             content.Unload();
             // Also releases whatever song is currently loaded.
             contentSong.Unload();
+            // What LoadContent made itself is released here too; a LoadContent that failed part way
+            // has left the rest null.
+            spriteBatch?.Dispose();
+            textureBlank?.Dispose();
+            soundBank?.Dispose();
+            waveBank?.Dispose();
+            audioEngine?.Dispose();
             // Unload all screens
             for (int i = 0; i < numScreens; i++)
                     screens[i].UnloadContent();

@@ -102,14 +102,16 @@ namespace MyGame
         {
             int NewX = 0, NewY = 0;
 
+            // The maximum is applied first, so a map smaller than the screen, whose maximum is
+            // negative, stays at 0.
+            if (ViewX > ViewMaxX)
+                ViewX = ViewMaxX;
             if (ViewX < 0)
                 ViewX = 0;
-            else if (ViewX > ViewMaxX)
-                ViewX = ViewMaxX;
+            if (ViewY > ViewMaxY)
+                ViewY = ViewMaxY;
             if (ViewY < 0)
                 ViewY = 0;
-            else if (ViewY > ViewMaxY)
-                ViewY = ViewMaxY;
             this.ViewX = ViewX;
             this.ViewY = ViewY;
 
@@ -124,14 +126,14 @@ namespace MyGame
         public int GetTile(int x, int y)
         {
             // Integer division rounds toward zero, so x from -1 to -TileW+1 maps to column 0; that
-            // is why x < 0 is checked separately.
+            // is why x < 0 and y < 0 are checked separately.
             int mapX = x / TileW;
             int mapY = y / TileH;
 
             // Left of the map and past its right edge read as solid wall; above and below read as
             // empty (0), so the clown can fall out.
             if (x < 0 || mapX >= MapW) return 192;
-            else if (mapY < 0 || mapY >= MapH) return 0;
+            else if (y < 0 || mapY >= MapH) return 0;
 
             return mapArray[mapX, mapY];
         }

@@ -117,6 +117,27 @@ namespace MyGame.Tests
         }
 
         [Fact]
+        public void MapsNarrowerThanTheScreenAreDrawnFromTheirLeftEdge()
+        {
+            Play(() =>
+            {
+                WithMap("Mapb1_1_1.bin", 20, (x, y) => y < 13 ? (byte)0 : (byte)1, () =>
+                {
+                    WithMap("Map_1_1.bin", 20, (x, y) => y < 13 ? (byte)0 : (byte)192, () => StartLevel(1, 1));
+                    Assert.Equal(0, game.tileScreen.ViewX);
+                    Draw();
+
+                    StartLevel(1, 2);
+                    Main.player.X = 3000;
+                    Frame();
+                    Assert.True(game.tileScreen.ViewX > 0);
+                    Assert.Equal(0, game.backgroundScreen.ViewX[0]);
+                    Draw();
+                });
+            });
+        }
+
+        [Fact]
         public void VolumesFollowTheSlidersAndMuteKeepsThem()
         {
             Play(() =>
