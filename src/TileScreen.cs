@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -90,8 +91,9 @@ namespace MyGame
 
             // assumes tiles are same size as BG tiles
             // only scrolls at left and bottom edges
-            ViewMaxX = MapW * TileW - ScreenManager.GraphicsDevice.Viewport.Width;
-            ViewMaxY = MapH * TileH - ScreenManager.GraphicsDevice.Viewport.Height;
+            // A map smaller than the screen gets 0, so its view stays at its top-left corner.
+            ViewMaxX = Math.Max(MapW * TileW - ScreenManager.GraphicsDevice.Viewport.Width, 0);
+            ViewMaxY = Math.Max(MapH * TileH - ScreenManager.GraphicsDevice.Viewport.Height, 0);
             // One extra column and row cover a tile that is only partly in view when scrolled.
             Cols = ScreenManager.GraphicsDevice.Viewport.Width / TileW + 1;       // always room at bottom
             Rows = ScreenManager.GraphicsDevice.Viewport.Height / TileH + 1;
@@ -102,16 +104,14 @@ namespace MyGame
         {
             int NewX = 0, NewY = 0;
 
-            // The maximum is applied first, so a map smaller than the screen, whose maximum is
-            // negative, stays at 0.
-            if (ViewX > ViewMaxX)
-                ViewX = ViewMaxX;
             if (ViewX < 0)
                 ViewX = 0;
-            if (ViewY > ViewMaxY)
-                ViewY = ViewMaxY;
+            else if (ViewX > ViewMaxX)
+                ViewX = ViewMaxX;
             if (ViewY < 0)
                 ViewY = 0;
+            else if (ViewY > ViewMaxY)
+                ViewY = ViewMaxY;
             this.ViewX = ViewX;
             this.ViewY = ViewY;
 
