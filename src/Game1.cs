@@ -3,13 +3,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using GameCore;
 
 namespace MyGame
 {
     //===================================================================
     // Game1
-    public class Game1 : FixedTimestepGame
+    public class Game1 : Game
     {
         //======================== Data Members ========================
         GraphicsDeviceManager graphics;
