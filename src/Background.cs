@@ -126,7 +126,7 @@ public class BackgroundScreen : GameScreen
         }
 
         //----------------------------------------------------------------
-        // LoadMap: STEP 1: Load Tile Map
+        // LoadMap: Load Tile Map
         public void LoadMap(int BackLevel, int World, int SubWorld, int DayCode)
         {
             string filename;
@@ -222,7 +222,6 @@ public class BackgroundScreen : GameScreen
         }
 
         // Draws the sky, the stars and both background tile layers
-        // STEP 3: Draw Tiles
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             // Draw Sky Gradient texture

@@ -47,7 +47,7 @@ namespace MyGame
         }
 
         //---------------- Initialize -----------------------------------
-        // STEP 2: Creates the screens and starts the attract mode
+        // Creates the screens and starts the attract mode
         protected override void Initialize()
         {
             // The base call runs first. The screens below are created and added only after it
