@@ -578,12 +578,12 @@ namespace MyGame
                     {
                         tile = game.tileScreen.GetTile(X + 17, Y - 18);
                         tile2 = game.tileScreen.GetTile(X + 17, Y + 18);
-                        if (tile >= 224 && tile < 240 || (tile2 >= 224 && tile2 < 240))
+                        if (tile >= Cfg.Thorns && tile < Cfg.Ice || (tile2 >= Cfg.Thorns && tile2 < Cfg.Ice))
                         {
                             Pop();
                             return;
                         }
-                        if (tile >= 192 || tile2 >= 192)
+                        if (tile >= Cfg.Solid || tile2 >= Cfg.Solid)
                         {
                             // Spy and follower balloons hop over walls instead of turning.
                             if (Spy || Follow)
@@ -612,12 +612,12 @@ namespace MyGame
                         tile = game.tileScreen.GetTile(X - 16, Y - 18);
                         tile2 = game.tileScreen.GetTile(X - 16, Y + 18);
 
-                        if (tile >= 224 && tile < 240 || (tile2 >= 224 && tile2 < 240))
+                        if (tile >= Cfg.Thorns && tile < Cfg.Ice || (tile2 >= Cfg.Thorns && tile2 < Cfg.Ice))
                         {
                             Pop();
                             return;
                         }
-                        if (tile >= 192 || tile2 >= 192)
+                        if (tile >= Cfg.Solid || tile2 >= Cfg.Solid)
                         {
                             // Change horizontal direction.
                             VelX = -VelX;
@@ -640,12 +640,12 @@ namespace MyGame
                     // Check overhead.
                     tile = game.tileScreen.GetTile(X - 16, Y - 22);
                     tile2 = game.tileScreen.GetTile(X + 16, Y - 22);
-                    if (tile >= 224 && tile < 240 || (tile2 >= 224 && tile2 < 240))
+                    if (tile >= Cfg.Thorns && tile < Cfg.Ice || (tile2 >= Cfg.Thorns && tile2 < Cfg.Ice))
                     {
                         Pop();
                         return;
                     }
-                    if (tile >= 192 || tile2 >= 192)
+                    if (tile >= Cfg.Solid || tile2 >= Cfg.Solid)
                     {
                         // Change direction.
                         VelY = -VelY;
@@ -664,12 +664,12 @@ namespace MyGame
                     // Check underfoot.
                     tile = game.tileScreen.GetTile(X - 16, Y + 25);
                     tile2 = game.tileScreen.GetTile(X + 16, Y + 25);
-                    if (tile >= 224 && tile < 240 || (tile2 >= 224 && tile2 < 240))
+                    if (tile >= Cfg.Thorns && tile < Cfg.Ice || (tile2 >= Cfg.Thorns && tile2 < Cfg.Ice))
                     {
                         Pop();
                         return;
                     }
-                    if (tile >= 192 || tile2 >= 192)
+                    if (tile >= Cfg.Solid || tile2 >= Cfg.Solid)
                     {
                         // A floor bounce keeps 75% of the speed. Evil balloons and bounces slower
                         // than 0.25 stick to the floor instead.

@@ -20,13 +20,13 @@ namespace MyGame
         public const Int32 MaxFloaters = 3;     // One of each among the three possible kinds
 
         /// <summary>
-        /// Tile codes run as follows: below 192 solid, 224 to 239 thorns, 240 ice. 128 marks
-        /// snowflakes.
+        /// Tile codes run as follows: 192 and up solid; of those, 224 to 239 are thorns and 240 and
+        /// up ice.
         /// </summary>
-        public const Int32 Solid = 192;     // Tile integers below SOLID are solid tiles
+        public const Int32 Solid = 192;     // Tile integers from Solid up are solid tiles
         public const Int32 Thorns = 224;    // ThornS from 224 to 239
         public const Int32 Ice = 240;
-        public const Int32 Snowflakes = 128;     // between solids and non-solids. Not Thorns or Ice
+        public const Int32 Snowflakes = 128;     // Flakes in each snow layer, FlakeSpacing pixels apart
         public const Int32 FlakeSpacing = 10;
     }
 }

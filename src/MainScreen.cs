@@ -539,8 +539,8 @@ namespace MyGame
 
 		private bool SkipSplash;
 
-		private SnowFlake[] snowFG = new SnowFlake[128];
-		private SnowFlake[] snowBG = new SnowFlake[128];
+		private SnowFlake[] snowFG = new SnowFlake[Cfg.Snowflakes];
+		private SnowFlake[] snowBG = new SnowFlake[Cfg.Snowflakes];
 
 		int specialCnt;
 		SpecialBalloon[] Specials;
@@ -558,7 +558,7 @@ namespace MyGame
 		//---------------------------------------------------
 		public void InitFloater(int x, int y, int vel, int life, Color color, Rectangle src, Texture2D texture) {
 			// With all three floaters busy, the new one is dropped.
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < Cfg.MaxFloaters; i++) {
 				if (!floater[i].Alive) {
 					floater[i].InitFloater(game, x, y, vel, life, color, src, texture);
 					return;
@@ -666,11 +666,11 @@ namespace MyGame
 			balloonPop.Draw(spriteBatch);
 			crownToss.Draw(spriteBatch);
 
-			for (i = 0; i < 32; i++) {
+			for (i = 0; i < Cfg.MaxBalloons; i++) {
 				balloon[i].Draw(spriteBatch);
 			}
 
-			for (i = 0; i < 3; i++) {
+			for (i = 0; i < Cfg.MaxFloaters; i++) {
 				floater[i].Draw(spriteBatch);
 			}
 
@@ -1265,7 +1265,7 @@ namespace MyGame
 					int r = 0;
 					// Specials go into slots 26 to 31; r keeps the first free slot, and a living
 					// balloon of the same type already in this column cancels the spawn.
-					for (int j = 26; j < 32; j++) {
+					for (int j = Cfg.MaxSpawnBalloons; j < Cfg.MaxBalloons; j++) {
 						if (!balloon[j].Alive) {
 							if (r == 0) {
 								r = j;
@@ -1824,7 +1824,7 @@ namespace MyGame
 							if (SequenceCount == 0) {
 								// Slot 0 is the princess and survives; every other balloon is
 								// popped on the first goal tick only.
-								for (i = 1; i < 32; i++) {
+								for (i = 1; i < Cfg.MaxBalloons; i++) {
 									if (balloon[i].Alive) {
 										balloon[i].Pop();
 									}
@@ -1889,7 +1889,7 @@ namespace MyGame
 							if (SequenceCount == 0) {
 								// Goal4 pops slots 1 to 25 only, so the evil lord in slot 26 is
 								// not re-popped.
-								for (i = 1; i < 26; i++) {
+								for (i = 1; i < Cfg.MaxSpawnBalloons; i++) {
 									if (balloon[i].Alive) {
 										balloon[i].Pop();
 									}
@@ -1942,7 +1942,7 @@ namespace MyGame
 							balloonTime -= balloonTimeThresh;
 							// Air spawns use slots 1 to 25; 26 to 31 are left for the
 							// doppelganger, thief, lord and special balloons.
-							for (i = 1; i < 26; i++) {		// gets 4 of 6 balloons in the heights region
+							for (i = 1; i < Cfg.MaxSpawnBalloons; i++) {		// gets 4 of 6 balloons in the heights region
 								if (!balloon[i].Alive) {
 									if (BalloonAttack == AttackMode.Full) {
 										if (World == 4 && Subworld == 2) {
@@ -1995,13 +1995,13 @@ namespace MyGame
 									// Finds the first row where an empty tile (below 192) sits
 									// above a ground tile (192 to 223); if none by row 13, no
 									// spawn.
-									if (tilA < 192 && tilB >= 192 && tilB < 224) {
+									if (tilA < Cfg.Solid && tilB >= Cfg.Solid && tilB < Cfg.Thorns) {
 										break;
 									}
 								}
 
 								if (i < 14) {
-									for (j = 1; j < 26; j++) {
+									for (j = 1; j < Cfg.MaxSpawnBalloons; j++) {
 										if (!balloon[j].Alive) {
 											balloon[j].Init(c * 48 + 24, i * 48 - 24, 0, 0, balloonColors[random.Next(4)], true, SpecialType.None);
 
@@ -2025,7 +2025,7 @@ namespace MyGame
 						
 					if (playingUpdate) {	
 						// Balloon-Balloon interactions
-						for (i = 0; i < 32; i++) {
+						for (i = 0; i < Cfg.MaxBalloons; i++) {
 							if (balloon[i].Alive) {
 								int x, y;
 
@@ -2038,7 +2038,7 @@ namespace MyGame
 								// and within 12 pixels sideways.
 								if (i == 0 && !OldWorld) {
 									if (World != 4 || Subworld != 1) {
-										for (j = 1; j < 32; j++) {
+										for (j = 1; j < Cfg.MaxBalloons; j++) {
 											if (balloon[j].Alive) {
 												x = balloon[i].X - balloon[j].X;
 												y = balloon[i].Y - balloon[j].Y;
@@ -2052,7 +2052,7 @@ namespace MyGame
 								}
 
 								// Starting at i + 1 tests each pair once.
-								for (j = i + 1; j < 32; j++) {
+								for (j = i + 1; j < Cfg.MaxBalloons; j++) {
 									if (balloon[j].Alive) {
 										if (balloon[i].BoundingRectangle.Intersects(balloon[j].BoundingRectangle)) {
 											balloon[i].Collide(balloon[j]);
@@ -2064,12 +2064,12 @@ namespace MyGame
 
 						// Update toons
 						player.Update(gameTime);
-						for (i = 0; i < 32; i++) {
+						for (i = 0; i < Cfg.MaxBalloons; i++) {
 							balloon[i].Update(gameTime);
 						}
 						balloonPop.Update(gameTime);
 						crownToss.Update(gameTime);
-						for (i = 0; i < 3; i++) {
+						for (i = 0; i < Cfg.MaxFloaters; i++) {
 							floater[i].Update();
 						}
 					}
@@ -2133,16 +2133,16 @@ namespace MyGame
 			crownToss = new CrownToss(game, textureBalloons, new Rectangle(480, 48, 48, 48));
 
 			// Create 32 balloons
-			balloon = new Balloon[32];
+			balloon = new Balloon[Cfg.MaxBalloons];
 			int i;
 			
-			for (i = 0; i < 32; i++) {
+			for (i = 0; i < Cfg.MaxBalloons; i++) {
 				balloon[i] = new Balloon(game, textureBalloons);
 			}
 
 			// Create 3 floaters
-			floater = new Floater[3];
-			for (i = 0; i < 3; i++) {
+			floater = new Floater[Cfg.MaxFloaters];
+			for (i = 0; i < Cfg.MaxFloaters; i++) {
 				floater[i] = new Floater();
 			}
 
@@ -2191,11 +2191,11 @@ namespace MyGame
 			player.AnimationState = Animation.Idle;
 			player.Alive = true;
 
-			for (int i = 0; i < 32; i++) {
+			for (int i = 0; i < Cfg.MaxBalloons; i++) {
 				balloon[i].Alive = false;
 			}
 
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < Cfg.MaxFloaters; i++) {
 				floater[i].Alive = false;
 			}
 
@@ -2635,15 +2635,15 @@ namespace MyGame
 		public IntroBalloons[] bqBalloons = new IntroBalloons[12];
 
 		public void InitSnow() {
-			for (int i = 0; i < 128; i++) {
+			for (int i = 0; i < Cfg.Snowflakes; i++) {
 				snowFG[i] = new SnowFlake(
 					textureClowns,
-					i * 10, random.Next(768) - 24,
+					i * Cfg.FlakeSpacing, random.Next(768) - 24,
 					0.85f, 0.05f,
 					random.Next(800) * 3.1416f/200f - 6.2832f);
 				snowBG[i] = new SnowFlake(
 					textureClowns,
-					i * 10 + 5, random.Next(768) - 24,
+					i * Cfg.FlakeSpacing + 5, random.Next(768) - 24,
 					0.55f, 0.05f,
 					random.Next(800) * 3.1416f/200f - 6.2832f);
 			}
@@ -2654,7 +2654,7 @@ namespace MyGame
 			// Snow drifts against the camera's scroll and the wind; the background layer gets half
 			// as much for parallax.
 			float MyWind = DeltaViewX - Wind;
-			for (i = 0; i < 128; i++) {
+			for (i = 0; i < Cfg.Snowflakes; i++) {
 				snowFG[i].Update(MyWind);
 				snowFG[i].Draw(spriteBatch, 1);
 			}
@@ -2663,7 +2663,7 @@ namespace MyGame
 		public void DrawSnowBG(SpriteBatch spriteBatch) {
 			int i;
 			float MyWind = (DeltaViewX - Wind)/2;
-			for (i = 0; i < 128; i++) {
+			for (i = 0; i < Cfg.Snowflakes; i++) {
 				snowBG[i].Update(MyWind);
 				snowBG[i].Draw(spriteBatch, 0.67f);
 			}

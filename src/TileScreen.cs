@@ -132,7 +132,7 @@ namespace MyGame
 
             // Left of the map and past its right edge read as solid wall; above and below read as
             // empty (0), so the clown can fall out.
-            if (x < 0 || mapX >= MapW) return 192;
+            if (x < 0 || mapX >= MapW) return Cfg.Solid;
             else if (y < 0 || mapY >= MapH) return 0;
 
             return mapArray[mapX, mapY];

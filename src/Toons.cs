@@ -84,7 +84,7 @@ namespace MyGame
                 middleTile = game.tileScreen.GetTile(X + 24, Y);
                 rightTile = game.tileScreen.GetTile(X + 24, Y + height / 2 - 8);
                 // is a tile solid?
-                if (leftTile >= 192 || middleTile >= 192 || rightTile >= 192)
+                if (leftTile >= Cfg.Solid || middleTile >= Cfg.Solid || rightTile >= Cfg.Solid)
                 {
                     VelX = 0;
                     // Snaps the clown so his right probe sits just left of the wall tile.
@@ -98,7 +98,7 @@ namespace MyGame
                 middleTile = game.tileScreen.GetTile(X - 23, Y);
                 rightTile = game.tileScreen.GetTile(X - 23, Y + height / 2 - 8);
                 // is a tile solid?
-                if (leftTile >= 192 || middleTile >= 192 || rightTile >= 192)
+                if (leftTile >= Cfg.Solid || middleTile >= Cfg.Solid || rightTile >= Cfg.Solid)
                 {
                     VelX = 0;
                     X = game.tileScreen.GetTileRight(X - 24, Y) + 23;
@@ -113,7 +113,7 @@ namespace MyGame
                 leftTile = game.tileScreen.GetTile(X - 14, Y - height / 2 + 4);
                 rightTile = game.tileScreen.GetTile(X + 14, Y - height / 2 + 4);
                 // is a tile solid?
-                if (leftTile >= 192 || rightTile >= 192)
+                if (leftTile >= Cfg.Solid || rightTile >= Cfg.Solid)
                 {
                     VelY = 0;
                     // Puts the head 4 pixels below the underside of the ceiling tile.
@@ -128,11 +128,11 @@ namespace MyGame
                 leftTile = game.tileScreen.GetTile(X - 14, Y + height / 2 + 1);
                 rightTile = game.tileScreen.GetTile(X + 14, Y + height / 2 + 1);
                 // is a tile solid?
-                if (leftTile >= 192 || rightTile >= 192)
+                if (leftTile >= Cfg.Solid || rightTile >= Cfg.Solid)
                 {
                     // for icy conditions...am I on ice?
-                    if ((leftTile >= 240 && (rightTile >= 240 || rightTile < 192))
-                        || (rightTile >= 240 && (leftTile >= 240 || leftTile < 192)))
+                    if ((leftTile >= Cfg.Ice && (rightTile >= Cfg.Ice || rightTile < Cfg.Solid))
+                        || (rightTile >= Cfg.Ice && (leftTile >= Cfg.Ice || leftTile < Cfg.Solid)))
                         OnIce = true;
                     VelY = 0;
                     // Stands the feet one pixel above the top of the floor tile, because
