@@ -318,8 +318,8 @@ public class BackgroundScreen : GameScreen
                         // rest give the row. For example, 35 gives column 3, row 2.
                         srcRect.X = (pos & 0xF) * TileW;
                         srcRect.Y = (pos / 16) * TileH;
-                        screenRect.X = (int)((x - firstX) * TileW) - shiftX;
-                        screenRect.Y = (int)((y - firstY) * TileH) - shiftY;
+                        screenRect.X = (x - firstX) * TileW - shiftX;
+                        screenRect.Y = (y - firstY) * TileH - shiftY;
                         spriteBatch.Draw(tileTextureB, screenRect, srcRect, Color.White);
                     }
                 }

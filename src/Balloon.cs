@@ -28,7 +28,7 @@ namespace MyGame
         const int STATE_SPINNING = 60 + 12 + 14 + 14;
         const int STATE_BUMPING = 60 + 12 + 14 + 14 + 100;
 
-        public Microsoft.Xna.Framework.Color color;
+        public Color color;
         public bool Evil;
         public SpecialType Type;
         public bool Star;
@@ -966,7 +966,7 @@ namespace MyGame
 
                 if (Star || Thief)
                 {
-                    drawPos.Y += (float)Math.Sin((float)Lifetime * 0.2f) * 4;
+                    drawPos.Y += (float)Math.Sin(Lifetime * 0.2f) * 4;
                 }
 
                 // Squashed draw is drawH tall and 96 - drawH wide. For example, drawH 24 draws 72
@@ -1098,7 +1098,7 @@ namespace MyGame
                         if (drawPos.Y < 24 && game.mainScreen.ShowArrow)
                         {
                             // Draw arrow on goal.
-                            drawPos.Y = 96 - 2 + (float)Math.Sin((float)Lifetime * 0.2f) * 4;
+                            drawPos.Y = 96 - 2 + (float)Math.Sin(Lifetime * 0.2f) * 4;
                             sheetRect.X = 11 * 48;
                             sheetRect.Y = 1 * 48;
                             spriteBatch.Draw(game.mainScreen.textureClowns, drawPos, sheetRect, Color.White, Rotation, center, 1.0f, SpriteEffects.None, 0);
