@@ -1443,110 +1443,110 @@ namespace MyGame
 			// The wind target depends on the player's x within the level; Wind eases toward it by
 			// 0.1 per tick, so a change from 0 to 8 takes 80 ticks.
 			if (World == 3) {
-				float nw = 0;		// next wind
+				float nextWind = 0;
 				if (Subworld == 1) {
 					if (player.X < 2640) {
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 4272)
 					{
-						nw = -1.7f;	// cold left wind
+						nextWind = -1.7f;	// cold left wind
 					}
 					else if (player.X < 6720)
 					{
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 11520)
 					{
-						nw = 1.7f;	// warm right wind
+						nextWind = 1.7f;	// warm right wind
 					}
 				}
 				else if (Subworld == 2) {
 					if (player.X < 1344) {
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 3504)
 					{
-						nw = -2.5f;	// cold left wind
+						nextWind = -2.5f;	// cold left wind
 					}
 					else if (player.X < 4320)
 					{
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 6096) 
 					{
-						nw = -8;	// tornado
+						nextWind = -8;	// tornado
 					}
 					else if (player.X < 6720)
 					{
-						nw = 0;
+						nextWind = 0;
 					}
 					else if (player.X < 8832)
 					{
-						nw = 3;		// warm right wind
+						nextWind = 3;		// warm right wind
 					}
 					else if (player.X < 9744)
 					{
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 10656)
 					{
-						nw = 8;
+						nextWind = 8;
 					}
 					else if (!OldWorld && player.X < 10848) {
-						nw = 8;
+						nextWind = 8;
 					}
 				}
 				else if (Subworld == 3) {
 					if (player.X < 480) {
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 6144)
 					{
-						nw = 8;		// tornado
+						nextWind = 8;		// tornado
 					}
 					else if (player.X < 6720)
 					{
-						nw = 0;
+						nextWind = 0;
 					}
 					else if (player.X < 11136)
 					{
-						nw = -8;	// tornado
+						nextWind = -8;	// tornado
 					}
 				}
 				else if (Subworld == 4) {
 					if (player.X < 480) {
-						nw = 0;		// no wind
+						nextWind = 0;		// no wind
 					}
 					else if (player.X < 6144)
 					{
-						nw = 2.2f;	// warm right wind
+						nextWind = 2.2f;	// warm right wind
 					}
 					else if (player.X < 6720)
 					{
-						nw = 0;
+						nextWind = 0;
 					}
 					else if (player.X < 11136)
 					{
-						nw = 2.2f;
+						nextWind = 2.2f;
 					}
 				}
 				// The wind cue plays only when calm air starts to move.
-				if (Wind == 0 && nw != 0 && GameStarted) {
+				if (Wind == 0 && nextWind != 0 && GameStarted) {
 					//	Wind sound - just the first time
 					game.screenManager.SoundBank.PlayCue("wind");
 				}				
-				if (nw > Wind) {
-					if ((nw - Wind) < 0.1f) {
-						Wind = nw;
+				if (nextWind > Wind) {
+					if ((nextWind - Wind) < 0.1f) {
+						Wind = nextWind;
 					}
 					else {
 						Wind += 0.1f;
 					}	
 				}
-				else if (nw < Wind) {
-					if ((Wind - nw) < 0.1f) {
-						Wind = nw;
+				else if (nextWind < Wind) {
+					if ((Wind - nextWind) < 0.1f) {
+						Wind = nextWind;
 					}
 					else {
 						Wind -= 0.1f;

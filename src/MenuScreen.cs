@@ -185,9 +185,9 @@ namespace MyGame
             Vector2 position = new Vector2(0f, viewportSize.Y * 0.65f);
             
            
-            // tt goes from 0 to 1 as the screen transitions on, so entries grow from nothing to
-            // full size.
-            float tt = 1 - TransitionPosition;
+            // transitionScale goes from 0 to 1 as the screen transitions on, so entries grow from
+            // nothing to full size.
+            float transitionScale = 1 - TransitionPosition;
             float scale;
             // The minimum starts at 1280 by 720 and the far corner at zero, so the first entry
             // always replaces both.
@@ -201,13 +201,13 @@ namespace MyGame
             {
                 // The first pass only measures the entries to build a bounding box; nothing is
                 // drawn in it.
-                Vector2 size = ScreenManager.menuFont.MeasureString(menuEntries[i].Name) * tt;
+                Vector2 size = ScreenManager.menuFont.MeasureString(menuEntries[i].Name) * transitionScale;
                 position.X = (viewportSize.X - size.X) / 2;
                 if(position.X < minimum.X) { minimum.X = position.X; }
                 if ((position.Y - (size.Y / 2)) < minimum.Y) { minimum.Y = position.Y - (size.Y / 2); }
                 if ((position.X + size.X) > position2.X) { position2.X = position.X + size.X; }
                 if ((position.Y + (size.Y / 2)) > position2.Y) { position2.Y = position.Y + (size.Y / 2); }
-                position.Y += ScreenManager.menuFont.LineSpacing * tt;
+                position.Y += ScreenManager.menuFont.LineSpacing * transitionScale;
             }
             // Kinda hate using magic numbers outside this method but whatever
             if (hasSlider)
@@ -251,7 +251,7 @@ namespace MyGame
                     color = Color.DarkRed;
                 }
                 // Each entry is to be centered horizontally.
-                scale = tt;
+                scale = transitionScale;
                 if (i == selectedEntry)
                 {
 
@@ -260,7 +260,7 @@ namespace MyGame
                     // pulsating size animation.
                     double time = gameTime.TotalGameTime.TotalSeconds;
                     float pulsate = (float)Math.Sin(time * 6) + 1;
-                    scale = tt + pulsate * 0.05f;
+                    scale = transitionScale + pulsate * 0.05f;
                     }
                     color = Color.Yellow;
                 }
@@ -285,9 +285,9 @@ namespace MyGame
                    spriteBatch.DrawString(ScreenManager.menuFont, ((int)menuEntries[i].Value).ToString(), position, color, 0, textOrigin, scale, SpriteEffects.None, 0);
                }
                 }
-                // Lines advance with tt too, so spacing grows with the transition just as in the
-                // measuring pass.
-                position.Y += ScreenManager.menuFont.LineSpacing * tt;
+                // Lines advance with transitionScale too, so spacing grows with the transition just
+                // as in the measuring pass.
+                position.Y += ScreenManager.menuFont.LineSpacing * transitionScale;
          }
             if (hasSlider == true) {
                 // The hint lines and icons use fixed positions around y 570 to 636, which suits a
